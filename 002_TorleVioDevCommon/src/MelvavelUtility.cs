@@ -29,7 +29,7 @@ namespace TorleVio.Dev.Common
         #region Font関係
         public static string GetFontsFolderPath()
         {
-            StringBuilder stFontFolder = new StringBuilder();
+            StringBuilder stFontFolder = new StringBuilder( 260 );
             Api.SHGetFolderPath( IntPtr.Zero, Api.CSIDL_FONTS, IntPtr.Zero, 0, stFontFolder );
             return stFontFolder.ToString();
         }

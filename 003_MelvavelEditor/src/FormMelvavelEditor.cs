@@ -337,8 +337,9 @@ namespace MelvavelEditor
 				ToolStripMenuItemCopy.Image = bitmap.Clone() as Bitmap;
 
 				// 削除用は×のマーク付き
-				Bitmap	wk = bitmap.Clone( new Rectangle( 0, 0, bitmap.Width, bitmap.Height ),
-					System.Drawing.Imaging.PixelFormat.Format24bppRgb );	// contextMenuStrip1でなんかNG。。
+				// A full-colour copy: Graphics cannot draw on the 1bpp glyph, and libgdiplus's Clone
+				// keeps the indexed format whatever format it is asked for.
+				Bitmap	wk = new Bitmap( bitmap );	// contextMenuStrip1でなんかNG。。
 				Brush	brush = new SolidBrush( Color.FromArgb( 120, Color.Red ) );
 				Pen		p = new Pen( brush, 4.0f );
 				Graphics g2 = Graphics.FromImage( wk );
@@ -654,7 +655,8 @@ namespace MelvavelEditor
 		private bool	GetClipboardImg( ref Bitmap ioBitmap )
 		{
 			IDataObject idO = Clipboard.GetDataObject();
-			if ( idO.GetDataPresent( DataFormats.Bitmap ) == true ) {
+			// Mono gives no data object at all for an empty clipboard.
+			if ( idO != null && idO.GetDataPresent( DataFormats.Bitmap ) == true ) {
 				Bitmap	bmp = (Bitmap)idO.GetData( DataFormats.Bitmap );
 				// Images of another size are scaled to BitmapSize with bicubic interpolation
 				// before the monochrome conversion. The caller owns ioBitmap.
