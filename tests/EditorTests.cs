@@ -116,9 +116,7 @@ public class EditorTests : IDisposable
 		Assert.Equal( 10, Record( m_path, '\uE001' ) );
 		// the system menu's 元に戻す
 		Api.PostMessage( m_form.Handle, 0x0112, (IntPtr)0x9998, IntPtr.Zero );
-		Gui.Pump( 300 );
-		Key( Keys.F5 );
-		Assert.Equal( 1, Record( m_path, '\uE001' ) );
+		Assert.True( Gui.Pump( () => { Key( Keys.F5 ); return Record( m_path, '\uE001' ) == 1; }, 3000 ) );
 
 		// a new edit after undo drops the redo
 		Delete( 3, 0 );

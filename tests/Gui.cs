@@ -15,10 +15,15 @@ public static class Gui
 	public static readonly List<string> Boxes = new List<string>();
 	/// <summary>How to answer the next message boxes; OK once they run out.</summary>
 	public static readonly Queue<DialogResult> Answers = new Queue<DialogResult>();
+	/// <summary>What to pick in the next file dialogs; null cancels.</summary>
+	public static readonly Queue<string> Files = new Queue<string>();
+	/// <summary>What to do with the next other dialogs (the programs' own modal forms).</summary>
+	public static readonly Queue<Action<Form>> Dialogs = new Queue<Action<Form>>();
 	/// <summary>Folder beside the programs, as Application.StartupPath gives it.</summary>
 	public static readonly string Bin = Application.StartupPath;
 
 	[ThreadStatic] static System.Windows.Forms.Timer s_timer;
+	static readonly HashSet<Form> s_seen = new HashSet<Form>();
 
 	public static void Reset( params DialogResult[] iAnswers )
 	{
@@ -26,9 +31,17 @@ public static class Gui
 			s_timer = new System.Windows.Forms.Timer { Interval = 30 };
 			s_timer.Tick += delegate {
 				foreach( Form f in new List<Form>( EnumerateForms() ) ) {
-					if( f.GetType().Name == "MessageBoxForm" && f.Visible && f.DialogResult == DialogResult.None ) {
+					if( !f.Visible || !f.Modal || !s_seen.Add( f ) ) continue;
+					if( f.GetType().Name == "MessageBoxForm" ) {
 						Boxes.Add( (string)Field( f, "msgbox_text" ) );
 						f.DialogResult = Answers.Count > 0 ? Answers.Dequeue() : DialogResult.OK;
+					} else if( f.GetType().Name == "DialogForm" && Field( f, "owner" ) is FileDialog ) {
+						object dlg = Field( f, "owner" );
+						string file = Files.Count > 0 ? Files.Dequeue() : null;
+						if( file != null ) ( (ComboBox)Field( dlg, "fileNameComboBox" ) ).Text = file;
+						( (Button)Field( dlg, file != null ? "openSaveButton" : "cancelButton" ) ).PerformClick();
+					} else if( Dialogs.Count > 0 ) {
+						f.BeginInvoke( Dialogs.Dequeue(), f );	// after this tick, which must go on answering
 					}
 				}
 			};
@@ -36,6 +49,8 @@ public static class Gui
 		}
 		Boxes.Clear();
 		Answers.Clear();
+		Files.Clear();
+		Dialogs.Clear();
 		foreach( DialogResult r in iAnswers ) Answers.Enqueue( r );
 	}
 
@@ -48,11 +63,18 @@ public static class Gui
 	public static bool Pump( Func<bool> iDone, int iMs = 10000 )
 	{
 		Stopwatch sw = Stopwatch.StartNew();
-		while( !iDone() && sw.ElapsedMilliseconds < iMs ) {
-			Application.DoEvents();
+		bool done;
+		while( !( done = iDone() ) && sw.ElapsedMilliseconds < iMs ) {
+			try {
+				Application.DoEvents();
+			}
+			catch( Exception e ) when( e.StackTrace.Contains( "ThemeWin32Classic.DrawBorder" ) ) {
+				// Mono drawing the frame of a window that is going away; Application.Run would
+				// hand this to its thread-exception handler
+			}
 			Thread.Sleep( 10 );
 		}
-		return iDone();
+		return done;
 	}
 
 	public static void Pump( int iMs )
@@ -79,6 +101,31 @@ public static class Gui
 		throw new MissingMethodException( iName );
 	}
 
+	/// <summary>The processes running the program (Mono names them all mono-sgen).</summary>
+	public static List<Process> Running( string iName )
+	{
+		List<Process> found = new List<Process>();
+		foreach( string dir in Directory.GetDirectories( "/proc" ) ) {
+			try {
+				string[] args = File.ReadAllText( dir + "/cmdline" ).Split( '\0' );
+				if( args.Length > 1 && Path.GetFileName( args[1].Replace( '\\', '/' ) ) == iName + ".exe" ) {
+					found.Add( Process.GetProcessById( int.Parse( Path.GetFileName( dir ) ) ) );
+				}
+			}
+			catch( Exception ) {}
+		}
+		return found;
+	}
+
+	/// <summary>Ends the processes of a program that a job started.</summary>
+	public static void Kill( string iName )
+	{
+		foreach( Process p in Running( iName ) ) {
+			p.Kill();
+			p.WaitForExit();
+		}
+	}
+
 	/// <summary>Clicks a handler of the form, e.g. Click( form, "buttonMenu1_Click" ).</summary>
 	public static void Click( object iForm, string iHandler )
 	{
@@ -88,10 +135,12 @@ public static class Gui
 	/// <summary>The lines the stand-in programs printed since the last call (STANDIN_LOG).</summary>
 	public static string StandIns()
 	{
-		string log = Path.Combine( Path.GetTempPath(), "standin-tests.log" );
+		string log = Path.Combine( Path.GetTempPath(), "standin-tests-" + Process.GetCurrentProcess().Id + ".log" );
 		Environment.SetEnvironmentVariable( "STANDIN_LOG", log );
-		string text = File.Exists( log ) ? File.ReadAllText( log ) : "";
-		File.Delete( log );
+		byte[] all = File.Exists( log ) ? File.ReadAllBytes( log ) : new byte[0];
+		string text = System.Text.Encoding.UTF8.GetString( all, (int)s_logRead, all.Length - (int)s_logRead );
+		s_logRead = all.Length;
 		return text;
 	}
+	static long s_logRead;
 }
