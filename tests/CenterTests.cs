@@ -191,8 +191,10 @@ public class CenterTests : IDisposable
 		// Windows外字エディタ起動 asks, then starts eudcedit.exe
 		Gui.Reset( DialogResult.Yes );
 		Gui.Click( m_form, "buttonEudcEditLaunch_Click" );
-		Assert.True( Gui.Pump( () => Gui.Running( "eudcedit" ).Count > 0 ) );
-		Gui.Kill( "eudcedit" );
+		Assert.True( Gui.Pump( () => Api.FindWindow( null, "コードの選択" ) != IntPtr.Zero ) );
+		Api.PostMessage( Api.FindWindow( null, "コードの選択" ), 0x0100, (IntPtr)0x0D, IntPtr.Zero );
+		Api.PostMessage( Api.FindWindow( null, "外字エディタ " ), 0x0010, IntPtr.Zero, IntPtr.Zero );
+		Assert.True( Gui.Pump( () => Gui.Running( "eudcedit" ).Count == 0 ) );
 
 		// 外字管理ファイルを選択して編集 starts the editor with no file
 		Gui.Click( m_form, "buttonChangeMelvavel_Click" );

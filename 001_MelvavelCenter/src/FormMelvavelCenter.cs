@@ -14,7 +14,7 @@ namespace MelvavelCenter {
 		private const uint ADMIN_MENU_NO  = 6 ;
 		private const uint MENU_ADMINSWITCH = 0x9998;  // とりあえず固めのIDを割り振る
 		private const int WM_SYSCOMMAND = 0x0112;
-		private const int WM_MODE_DISP = 0x0401;
+		private const int WM_MODE_DISP = 0x0410;	// Mono uses WM_USER+1 as WM_MOUSE_ENTER
 		private const int WM_MENU_CLOSE = 0x0402;
 		private const uint MIIM_ID = 0x0002;
 		private const uint MIIM_STRING = 0x0040;

@@ -33,7 +33,7 @@ namespace MelvavelEditor
 		private const uint MENU_REDO				= 0x9999U;		// 39321
 
 		private const int	WM_SYSCOMMAND			= 0x0112;
-		private const int	USER_INIT				= 0x0401;
+		private const int	USER_INIT				= 0x0410;	// Mono uses WM_USER+1 as WM_MOUSE_ENTER
 		private const int	USER_EXIT				= 0x0402;
 		private const int	USER_MAKELIST			= 0x0409;
 

@@ -10,6 +10,7 @@ using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 
 using TorleVio.Dev.Common;
+using KjUnihanFinder;		// for MyClipboardViewer
 
 namespace EudcGenerator
 {
@@ -28,7 +29,7 @@ namespace EudcGenerator
 		private System.Windows.Forms.Label labelTime;
 		private System.Windows.Forms.Label labelVersion;
 
-		private const int WM_COMPLETED_TO_SHOW_WINDOW = 0x0401;	// 画面表示完了通知
+		private const int WM_COMPLETED_TO_SHOW_WINDOW = 0x0410;	// 画面表示完了通知（Mono は WM_USER+1 を WM_MOUSE_ENTER に使う）
 		private const int WM_FINISHED_TO_SHOW_WINDOW = 0x0402;	// 終了通知
 
 		/// <summary>

@@ -44,7 +44,7 @@ namespace KjUnihanFinder {
 	/// クリップボードの情報を報告するクラス
 	/// </summary>
 	[PermissionSet(SecurityAction.Demand, Name="FullTrust")]
-	class MyClipboardViewer : NativeWindow {
+	public class MyClipboardViewer : NativeWindow {
 		//--------------------------------------------------------------
 		/// <summary>
 		/// クリップボードが変更されたことを通知するイベントハンドラ

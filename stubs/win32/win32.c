@@ -88,14 +88,17 @@ static int editor_load( struct editor *oEd )
 	return ok && !oEd->closed && kill( oEd->pid, 0 ) == 0;
 }
 
+/* Written aside and renamed, so that the other process never reads half a state. */
 static void editor_save( const struct editor *iEd )
 {
-	char path[4200];
+	char path[4200], tmp[4300];
 	editor_path( path, sizeof path );
-	FILE *f = fopen( path, "wb" );
+	snprintf( tmp, sizeof tmp, "%s.%d", path, (int)getpid() );
+	FILE *f = fopen( tmp, "wb" );
 	if( f == NULL ) return;
 	fwrite( iEd, sizeof *iEd, 1, f );
 	fclose( f );
+	rename( tmp, path );
 }
 
 /* Runs the editor in the calling process until WM_CLOSE reaches its main window. */
