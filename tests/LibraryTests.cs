@@ -110,3 +110,45 @@ public class BmpUtilTests
 		Assert.Equal( new Point( 0, 0 ), BmpUtil.Get1StXY( new Bitmap( 4, 4 ) ) );
 	}
 }
+
+public class TTFStreamTests
+{
+	[Fact]
+	public void PathsAreReadFromTheirText()
+	{
+		TTFStream.PATH_DATA item = new TTFStream.PATH_DATA( TTFStream.PATH_DATA.MODE.START, new PointF( 0, 0 ) );
+		TTFStream.allotGlyphPath( "B:C1{X=1,Y=2}C2{X=3.5,Y=-4}P{X=5,Y=6}", ref item );
+		Assert.Equal( TTFStream.PATH_DATA.MODE.BEZIER, item.mode );
+		Assert.Equal( new PointF( 3.5f, -4 ), item.C2 );
+		Assert.Equal( new PointF( 5, 6 ), item.P );
+		TTFStream.allotGlyphPath( TTFStream.makeGlyphPath( new TTFStream.PATH_DATA( TTFStream.PATH_DATA.MODE.LINE, new PointF( 7, 8 ) ) ), ref item );
+		Assert.Equal( TTFStream.PATH_DATA.MODE.LINE, item.mode );
+		Assert.Equal( new PointF( 7, 8 ), item.P );
+		Assert.Throws<Exception>( () => TTFStream.allotGlyphPath( "X:C1{X=1,Y=2}", ref item ) );
+
+		PointF min = new PointF(), max = new PointF();
+		SizeF size = new SizeF();
+		TTFStream.allotGlyphAllHead( "min{X=-1,Y=0}max{X=1000,Y=900}mjbox{Width=1024,Height=1000}", ref min, ref max, ref size );
+		Assert.Equal( new SizeF( 1024, 1000 ), size );
+		Assert.Throws<Exception>( () => TTFStream.allotGlyphHead( "min{X=-1,Y=0}max{X=1000,Y=900}mjbox{Width=1,Height=1}", ref min, ref max, ref size ) );
+
+		// rows before the glyph header are passed over; each S starts a figure
+		System.Data.DataTable dt = new System.Data.DataTable();
+		dt.Columns.Add( "seq1" );
+		dt.Columns.Add( "seq2" );
+		dt.Columns.Add( "params" );
+		dt.Rows.Add( 1, 0, "L:C1{X=0,Y=0}C2{X=0,Y=0}P{X=9,Y=9}" );
+		dt.Rows.Add( 0, 0, "min{X=0,Y=0}max{X=10,Y=10}off{Width=2,Height=3}" );
+		dt.Rows.Add( 1, 1, "S:C1{X=0,Y=0}C2{X=0,Y=0}P{X=0,Y=0}" );
+		dt.Rows.Add( 1, 2, "L:C1{X=0,Y=0}C2{X=0,Y=0}P{X=10,Y=0}" );
+		dt.Rows.Add( 2, 1, "S:C1{X=0,Y=0}C2{X=0,Y=0}P{X=0,Y=5}" );
+		dt.Rows.Add( 2, 2, "B:C1{X=1,Y=6}C2{X=2,Y=7}P{X=3,Y=8}" );
+		SizeF offset = new SizeF();
+		System.Drawing.Drawing2D.GraphicsPath path = TTFStream.MakeGlyphPath( ref dt, ref min, ref max, ref offset );
+		Assert.Equal( new SizeF( 2, 3 ), offset );
+		Assert.Equal( 6, path.PointCount );
+		Assert.DoesNotContain( new PointF( 9, 9 ), path.PathPoints );
+		dt.Rows.RemoveAt( 1 );
+		Assert.Null( TTFStream.MakeGlyphPath( ref dt, ref min, ref max, ref offset ) );
+	}
+}
