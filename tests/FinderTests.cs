@@ -150,6 +150,7 @@ public class FinderTests : IDisposable
 		Gui.Click( details, "CopyToolStripMenuItem_Click" );
 		Assert.Contains( "UCSコード(Unicode)\tU+58EB", Clipboard.GetText() );
 		Gui.Click( details, "ImgCopyToolStripMenuItem_Click" );		// Mono's clipboard takes no image (PLAN.md)
+		Clipboard.Clear();		// Mono serves an image it holds no better to the other tests
 	}
 
 	[Fact]
