@@ -101,10 +101,16 @@ public class CenterTests : IDisposable
 		Assert.True( Gui.Pump( () => ( log = Gui.StandIns() ) != "" ) );
 		Assert.Equal( "EudcViewer \n", log );
 
-		// 外字作成 asks first
+		// 外字作成 asks first, then starts the generator on the default file
 		Gui.Reset( DialogResult.No );
 		Gui.Click( m_form, "buttonMenu2_Click" );
 		Assert.Contains( "外字の作成を開始しますか？", Gui.Boxes[0] );
+		Assert.Empty( Gui.Running( "EudcGenerator" ) );
+		Gui.Reset( DialogResult.Yes );
+		Gui.Click( m_form, "buttonMenu2_Click" );
+		Assert.True( Gui.Pump( () => Gui.Running( "EudcGenerator" ).Count > 0 ) );
+		Assert.Contains( DefaultFile(), File.ReadAllText( "/proc/" + Gui.Running( "EudcGenerator" )[0].Id + "/cmdline" ).Replace( '\0', ' ' ) );
+		Gui.Kill( "EudcGenerator" );
 	}
 
 	[Fact]
