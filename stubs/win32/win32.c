@@ -174,7 +174,8 @@ static void editor_paste( struct editor *ioEd )
 {
 	MonoObject *image = invoke( "System.Windows.Forms", "Clipboard", "GetImage", 0, NULL, NULL );
 	if( image == NULL ) return;
-	int size = *(int *)mono_object_unbox( invoke( "System.Drawing", "Image", "get_Width", 0, image, NULL ) );
+	MonoObject *width = invoke( "System.Drawing", "Image", "get_Width", 0, image, NULL );
+	int size = width ? *(int *)mono_object_unbox( width ) : 0;
 	if( size <= 0 || size * size / 8 > (int)sizeof ioEd->bits ) return;
 	memset( ioEd->bits, 0, sizeof ioEd->bits );
 	for( int y = 0; y < size; y++ ) {
