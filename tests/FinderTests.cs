@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Diagnostics;
 using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
@@ -184,6 +185,39 @@ public class FinderTests : IDisposable
 		Assert.Equal( "KjUnihanFinder [同じ読みの文字表示]", same.Text );
 		Gui.Pump( 100 );
 		Assert.Equal( "A-04E00 A-058F1", Names( same ) );
+	}
+}
+
+public class FinderStartTests
+{
+	static Process Start()
+	{
+		// bin/KjUnihanFinder is Mono's runtime under the program's name (see its project file)
+		return Process.Start( new ProcessStartInfo( Gui.Bin + "/KjUnihanFinder", "KjUnihanFinder.exe" ) { UseShellExecute = false } );
+	}
+
+	static string Xdotool( string iArgs )
+	{
+		Process p = Process.Start( new ProcessStartInfo( "xdotool", iArgs ) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } );
+		string output = p.StandardOutput.ReadToEnd();
+		p.WaitForExit();
+		return output;
+	}
+
+	[Fact]
+	public void ASecondStartSaysSoAndExits()
+	{
+		Process first = Start();
+		Assert.True( Gui.Pump( () => Xdotool( "search --name ^KjUnihanFinder" ) != "", 20000 ) );
+		Process second = Start();
+		// its message box (KjUnihanFinderは既に起動しています。) has the only OK button on the screen
+		string ok = "";
+		Assert.True( Gui.Pump( () => ( ok = Xdotool( "search --name ^OK$" ).Trim() ) != "", 20000 ) );
+		Assert.False( second.HasExited );
+		Xdotool( "mousemove --window " + ok + " 5 5 click 1" );
+		Assert.True( second.WaitForExit( 10000 ) );
+		Assert.False( first.HasExited );
+		first.Kill();
 	}
 }
 
