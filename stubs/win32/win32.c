@@ -143,12 +143,12 @@ static void editor_store( const struct editor *iEd )
 	if( iEd->glyph != GLYPH_NONE && start <= iEd->code && iEd->code <= end ) {
 		long entry = table + 14 + ( iEd->code - start ) * 4L;
 		long ofs = rd( f, entry, 4 );
-		int size = 0;
+		/* the size of the code's own glyph, else of the first glyph in the file */
+		int size = ofs != 0 ? (int)rd( f, table + ofs + 4, 2 ) : 0;
 		for( unsigned c = start; size == 0 && c <= end; c++ ) {
 			long o = rd( f, table + 14 + ( c - start ) * 4L, 4 );
 			if( o != 0 ) size = rd( f, table + o + 4, 2 );
 		}
-		if( ofs != 0 ) size = rd( f, table + ofs + 4, 2 );
 		if( size == 0 ) size = iEd->glyph == GLYPH_BITS ? iEd->size : 64;
 		if( ofs == 0 ) {
 			fseek( f, 0, SEEK_END );
