@@ -117,6 +117,7 @@ public class CenterTests : IDisposable
 	public void TheEditorBlocksClosingAndGenerating()
 	{
 		Start( "" );
+		Gui.Reset();	// without the box of a first start, which makes the default file
 		Gui.Click( m_form, "buttonMenu1_Click" );
 		Assert.True( Gui.Pump( () => Gui.Running( "MelvavelEditor" ).Count > 0 ) );
 		m_form.Close();
@@ -180,6 +181,7 @@ public class CenterTests : IDisposable
 	[Fact]
 	public void AdminFileAndProgramTasks()
 	{
+		Directory.CreateDirectory( Path.GetDirectoryName( DefaultFile().Replace( '\\', '/' ) ) );	// the launcher's start makes it, later
 		EditorTests.MakeFile( DefaultFile() );
 		Start( "admin" );
 		// コピーして規定外字管理ファイルを置換: No by default; Yes copies the picked file over it
