@@ -27,13 +27,13 @@ public class CenterTests : IDisposable
 		Directory.Delete( m_dir, true );
 	}
 
-	/// <summary>HKCU\EUDC\932 with the font linked to all fonts, and any other values.</summary>
+	/// <summary>HKCU\EUDC\932 with the font linked to all fonts, and per-font links for any others.</summary>
 	public static void Link( string iFont, params string[] iOthers )
 	{
 		Registry.CurrentUser.DeleteSubKeyTree( @"EUDC\932", false );
 		using( RegistryKey key = Registry.CurrentUser.CreateSubKey( @"EUDC\932" ) ) {
 			if( iFont != null ) key.SetValue( "SystemDefaultEUDCFont", iFont );
-			foreach( string other in iOthers ) key.SetValue( other, iFont );
+			foreach( string other in iOthers ) key.SetValue( other, "EUDC.TTE" );
 		}
 	}
 
@@ -72,6 +72,10 @@ public class CenterTests : IDisposable
 		Assert.True( Gui.Pump( () => m_form.IsDisposed ) );
 		Assert.Contains( "フォントへの外字リンク数：2", Gui.Boxes[0] );
 		Link( null );
+		Start( "" );
+		Assert.True( Gui.Pump( () => m_form.IsDisposed ) );
+		Assert.Contains( "全てのフォントに外字がリンクされていないと処理できません。", Gui.Boxes[0] );
+		Link( null, "ＭＳ 明朝" );
 		Start( "" );
 		Assert.True( Gui.Pump( () => m_form.IsDisposed ) );
 		Assert.Contains( "全てのフォントに外字がリンクされていないと処理できません。", Gui.Boxes[0] );
@@ -222,9 +226,12 @@ public class CenterTests : IDisposable
 		Assert.Equal( new[] { "ライセンスコードが正しくありません。" }, Gui.Boxes );
 		Assert.False( Def.isLicense( new Def( Gui.Bin ).GetISBN() ) );
 
-		// F1: the help page, or why it cannot be shown
+		// F1 on whichever control has the focus: the help page, or here, where no program opens HTML, why not
 		Gui.Reset();
-		Gui.Call( m_form, "OnKeyUp", new KeyEventArgs( Keys.F1 ) );
-		Assert.True( Gui.Boxes.Count == 0 || Gui.Boxes[0].StartsWith( "ヘルプが表示できません。" ) );
+		Button button = (Button)Gui.Field( m_form, "buttonMenu3" );
+		button.Focus();
+		Api.PostMessage( button.Handle, 0x0101, (IntPtr)Keys.F1, IntPtr.Zero );
+		Assert.True( Gui.Pump( () => Gui.Boxes.Count > 0 ) );
+		Assert.StartsWith( "ヘルプが表示できません。", Gui.Boxes[0] );
 	}
 }

@@ -82,7 +82,7 @@ public class ClientPackageTests : IDisposable
 		Assert.Equal( "eudc.example", Control<TextBox>( "textBoxHttpServer" ).Text );
 		Assert.Equal( "8080", Control<TextBox>( "textBoxHttpPort" ).Text );
 		Assert.Equal( "21", Control<TextBox>( "textBoxFtpPort" ).Text );
-		Gui.Click( m_form, "radioButtonHttp_Click" );
+		// the boxes of the saved mode, then of each mode clicked
 		Assert.True( Control<TextBox>( "textBoxHttpServer" ).Enabled );
 		Assert.False( Control<TextBox>( "textBoxUserid" ).Enabled );
 		Gui.Click( m_form, "radioButtonFtp_Click" );

@@ -462,9 +462,9 @@ namespace MelvavelCenter
 			// name.
 			textBoxInfo1.Text = textBoxInfo1.Text.Replace( "%path%", CLIENT_PATH_NAME );
 			// 設定値
-			if ( Properties.Settings.Default.Mode == 0 ) { radioButtonFtp.Checked = true; }
-			else if ( Properties.Settings.Default.Mode == 1 ) { radioButtonHttp.Checked = true; }
-			else { radioButtonUnc.Checked = true; }
+			if ( Properties.Settings.Default.Mode == 0 ) { radioButtonFtp.Checked = true; radioButtonFtp_Click( sender, e ); }
+			else if ( Properties.Settings.Default.Mode == 1 ) { radioButtonHttp.Checked = true; radioButtonHttp_Click( sender, e ); }
+			else { radioButtonUnc.Checked = true; radioButtonUnc_Click( sender, e ); }
 			textBoxFtpServer.Text	= Properties.Settings.Default.FtpServer;
 			textBoxFtpPort.Text		= Properties.Settings.Default.FtpPort.ToString();
 			checkBoxFtpPassive.Checked	= Properties.Settings.Default.FtpPassive;
