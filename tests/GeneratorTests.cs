@@ -116,6 +116,12 @@ public class GeneratorTests : IDisposable
 		Run( m_melvavel );
 		Assert.Contains( "対象外字のEUFファイルが存在しません。", Gui.Boxes[0] );
 
+		// an EUF glyph of another size stops the verification, which names the EUF and why
+		using( MelvavelStream s = new MelvavelStream( m_melvavel, 64, true ) ) s.Delete( '\uE000' );
+		Eudc.MakeEuf( m_dir + "/EUDC.EUF", 0xE000, 0xE03F, Eudc.Glyph( '\uE000' ), Eudc.Glyph( '\uE001' ), Eudc.Glyph( '\uE005', 0x00, 32 ) );
+		Run( m_melvavel );
+		Assert.StartsWith( "照合時、EUFファイル読込に失敗しました。\n詳細：コード[E005]", Gui.Boxes[0] );
+
 		// an editor already running
 		Eudc.MakeEuf( m_dir + "/EUDC.EUF", 0xE000, 0xE03F );
 		System.Diagnostics.Process.Start( "eudcedit.exe" );

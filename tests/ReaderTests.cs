@@ -28,6 +28,11 @@ public class ReaderTests : IDisposable
 		p.WaitForExit();
 		Assert.Equal( new[] { "種類：EUF", "サイズ：16", "コード：E000～E00F", "文字数：2 ／ 最終文字コード：E003", "....####....####" }, new ArraySegment<string>( lines, 0, 5 ) );
 		Assert.Equal( 21, lines.Length );
+		// a missing file: one line naming it
+		p = Process.Start( new ProcessStartInfo( "mono", "EudcInfo.exe " + m_dir + "/missing.TTE" ) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } );
+		Assert.Equal( m_dir + "/missing.TTE: ファイルがありません。\n", p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd() );
+		p.WaitForExit();
+		Assert.Equal( 1, p.ExitCode );
 	}
 
 	[Fact]

@@ -1028,7 +1028,7 @@ namespace EudcGenerator
 					if( eufStream.StartAddr <= code && eufStream.EndAddr >= code ) {
 						int retc = eufStream.GetBitmapData( code ,ref eufData );
 						if( retc < 0 ) {
-							m_ErrMessage="照合時、外字管理ファイル読込に失敗しました。\n詳細："+ melvavelStream.ErrMessage;
+							m_ErrMessage="照合時、EUFファイル読込に失敗しました。\n詳細："+ eufStream.ErrMessage;
 							m_State = State.Err;
 							break;
 						}

@@ -15,6 +15,10 @@ namespace EudcInfo
 				Console.WriteLine( "usage: EudcInfo.exe file.EUF|file.TTE|file.MELVAVEL [code]" );
 				return 2;
 			}
+			if( !File.Exists( args[0] ) ) {
+				Console.WriteLine( args[0] + ": ファイルがありません。" );
+				return 1;
+			}
 			// 拡張子に合うストリームで開く
 			BaseEudcStream stream;
 			switch( Path.GetExtension( args[0] ).ToUpper() ) {
