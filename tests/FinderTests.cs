@@ -138,8 +138,13 @@ public class FinderTests : IDisposable
 		Assert.True( glyph.GetPixel( glyph.Width / 2, glyph.Height / 2 ).A > 0 );	// the stroke through the middle
 		Assert.Equal( "1/3 頁", ( (ToolStripStatusLabel)Gui.Field( details, "toolStripStatusLabelPage" ) ).Text );
 
+		// the radical row is last drawn with the page's own radical
+		string drawn = null;
+		info.DrawItem += ( s, e ) => { if( e.Index == 1 ) drawn = string.Join( " ", (List<string>)Gui.Field( info, "m_busyNameList" ) ); };
 		Gui.Click( details, "buttonNext_Click" );
 		Assert.Equal( "B-05C71", Shown( details ) );
+		Gui.Pump( 100 );
+		Assert.Equal( "やま", drawn );
 		Gui.Click( details, "toLastToolStripMenuItem_Click" );
 		Assert.Equal( "B-05DDD", Shown( details ) );
 		Gui.Click( details, "buttonBack_Click" );
@@ -150,8 +155,13 @@ public class FinderTests : IDisposable
 		// 漢字情報をコピー: the lines the detail shows, as text
 		Gui.Click( details, "CopyToolStripMenuItem_Click" );
 		Assert.Contains( "UCSコード(Unicode)\tU+58EB", Clipboard.GetText() );
-		Gui.Click( details, "ImgCopyToolStripMenuItem_Click" );		// Mono's clipboard takes no image (PLAN.md)
-		Clipboard.Clear();		// Mono serves an image it holds no better to the other tests
+		// 漢字イメージをコピー: another program takes the image while this one goes on
+		Gui.Click( details, "ImgCopyToolStripMenuItem_Click" );
+		Process reader = Process.Start( new ProcessStartInfo( "xclip", "-o -selection clipboard -t BITMAP" ) { UseShellExecute = false, RedirectStandardOutput = true } );
+		System.Threading.Tasks.Task<string> image = reader.StandardOutput.ReadToEndAsync();
+		Assert.True( Gui.Pump( () => reader.HasExited ) );
+		Assert.Contains( "System.Drawing.Bitmap", image.Result );
+		Clipboard.Clear();
 	}
 
 	[Fact]
@@ -239,6 +249,8 @@ public class FinderLibraryTests
 		Assert.True( plain.GetPixel( 8, 30 ).A > 0 );
 		Assert.Equal( 0, plain.GetPixel( 32, 10 ).A );
 		Assert.Equal( 0, plain.GetPixel( 2, 32 ).A );
+		// outlines cross without holes: 山's middle stroke over its bottom bar, 1000 - 135 of 1000 high
+		Assert.True( Glyph( "B-05C71", null ).GetPixel( 32, 55 ).A > 200 );
 
 		s_program.GetField( "isReg" ).SetValue( null, Def.isLicense( new Def( Gui.Bin ).GetISBN() ) );
 		Bitmap white = Glyph( "A-04E00", Brushes.White );

@@ -408,6 +408,7 @@ namespace KjUnihanFinder
 					}
 				}
 			}
+			this.listBox1.Invalidate();	// the list was drawn before its radicals changed
 
 			// グリフ
 			int iFont = Program.FontAB(iGlyphName);

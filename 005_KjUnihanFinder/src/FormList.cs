@@ -218,8 +218,8 @@ namespace KjUnihanFinder
 		public void copyImage(string glyphName)
 		{
 			Bitmap bmp = Program.makeGlyphImg(m_dbu, glyphName, Settings.Default.clipImgSize, Program.FontAB(glyphName) == 0 ? m_mjSizeA : m_mjSizeB, true, Brushes.White);
+			// Not disposed: Mono hands the image over only when another program asks for it.
 			Clipboard.SetImage(bmp);
-			bmp.Dispose();
 		}
 
 		private void InitializeComponent()
