@@ -224,8 +224,8 @@ public class FinderStartTests
 		string ok = "";
 		Assert.True( Gui.Pump( () => ( ok = Xdotool( "search --name ^OK$" ).Trim() ) != "", 20000 ) );
 		Assert.False( second.HasExited );
-		Xdotool( "mousemove --window " + ok + " 5 5 click 1" );
-		Assert.True( second.WaitForExit( 10000 ) );
+		// clicked until it answers: the button can be found before its box takes a click
+		Assert.True( Gui.Pump( () => { Xdotool( "mousemove --window " + ok + " 5 5 click 1" ); return second.WaitForExit( 300 ); } ) );
 		Assert.False( first.HasExited );
 		first.Kill();
 	}
