@@ -217,15 +217,17 @@ public class FinderStartTests
 	[Fact]
 	public void ASecondStartSaysSoAndExits()
 	{
+		Gui.Pump( 100 );		// the windows the tests before left in this process go first
 		Process first = Start();
-		Assert.True( Gui.Pump( () => Xdotool( "search --name ^KjUnihanFinder" ) != "", 20000 ) );
+		// both its windows shown (the list and the search dialog), so that none covers the second's box later
+		Assert.True( Gui.Pump( () => Xdotool( "search --onlyvisible --name ^KjUnihanFinder" ).Split( '\n' ).Length > 2, 20000 ) );
 		Process second = Start();
 		// its message box (KjUnihanFinderは既に起動しています。) has the only OK button on the screen
 		string ok = "";
 		Assert.True( Gui.Pump( () => ( ok = Xdotool( "search --name ^OK$" ).Trim() ) != "", 20000 ) );
 		Assert.False( second.HasExited );
-		// clicked until it answers: the button can be found before its box takes a click
-		Assert.True( Gui.Pump( () => { Xdotool( "mousemove --window " + ok + " 5 5 click 1" ); return second.WaitForExit( 300 ); } ) );
+		Xdotool( "mousemove --window " + ok + " 5 5 click 1" );
+		Assert.True( second.WaitForExit( 10000 ) );
 		Assert.False( first.HasExited );
 		first.Kill();
 	}
