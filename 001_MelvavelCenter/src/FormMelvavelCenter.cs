@@ -437,7 +437,7 @@ namespace MelvavelCenter {
 				int iEuCount = 0;
 				string strEudcName = MelvavelUtility.GetNowEudcFile( ref iEuCount );
 				// Startup needs exactly one link, covering all fonts, and a non-empty file name.
-				if( 1!=iEuCount || null==strEudcName || ""==strEudcName ) {
+				if( 1!=iEuCount || string.IsNullOrEmpty( strEudcName ) ) {
 					m_ErrMessage = "全てのフォントに外字がリンクされていないか、特定のフォントに外字がリンクされています。";
 					m_ErrMessage += "\n全てのフォントに外字がリンクされていないと処理できません。\n";
 					m_ErrMessage += "\n" + "全フォントへのリンク外字：" + strEudcName + "\n" + "フォントへの外字リンク数：" + iEuCount;
