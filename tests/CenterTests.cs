@@ -71,14 +71,12 @@ public class CenterTests : IDisposable
 		Start( "" );
 		Assert.True( Gui.Pump( () => m_form.IsDisposed ) );
 		Assert.Contains( "フォントへの外字リンク数：2", Gui.Boxes[0] );
-		Link( null );
-		Start( "" );
-		Assert.True( Gui.Pump( () => m_form.IsDisposed ) );
-		Assert.Contains( "全てのフォントに外字がリンクされていないと処理できません。", Gui.Boxes[0] );
-		Link( null, "ＭＳ 明朝" );
-		Start( "" );
-		Assert.True( Gui.Pump( () => m_form.IsDisposed ) );
-		Assert.Contains( "全てのフォントに外字がリンクされていないと処理できません。", Gui.Boxes[0] );
+		foreach( string[] others in new[] { new string[0], new[] { "ＭＳ 明朝" } } ) {	// no link, or a per-font one only
+			Link( null, others );
+			Start( "" );
+			Assert.True( Gui.Pump( () => m_form.IsDisposed ) );
+			Assert.Contains( "全てのフォントに外字がリンクされていないと処理できません。", Gui.Boxes[0] );
+		}
 	}
 
 	[Fact]
