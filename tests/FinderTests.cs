@@ -222,9 +222,15 @@ public class FinderStartTests
 		// both its windows shown (the list and the search dialog), so that none covers the second's box later
 		Assert.True( Gui.Pump( () => Xdotool( "search --onlyvisible --name ^KjUnihanFinder" ).Split( '\n' ).Length > 2, 20000 ) );
 		Process second = Start();
-		// its message box (KjUnihanFinderは既に起動しています。) has the only OK button on the screen
-		string ok = "";
-		Assert.True( Gui.Pump( () => ( ok = Xdotool( "search --name ^OK$" ).Trim() ) != "", 20000 ) );
+		// its message box (KjUnihanFinderは既に起動しています。) has the only OK button on the screen;
+		// the box is centred a moment after the button shows, so the button is clicked once it stays put
+		string ok = "", at = "", was = null;
+		Assert.True( Gui.Pump( () => ( ok = Xdotool( "search --onlyvisible --name ^OK$" ).Trim() ) != "", 20000 ) );
+		while( at != was ) {
+			was = at;
+			Gui.Pump( 300 );
+			at = Xdotool( "getwindowgeometry " + ok );
+		}
 		Assert.False( second.HasExited );
 		Xdotool( "mousemove --window " + ok + " 5 5 click 1" );
 		Assert.True( second.WaitForExit( 10000 ) );
