@@ -302,12 +302,20 @@ public class FinderLibraryTests
 		Assert.StartsWith( "検索結果が1件以上あります。", m_dbu.ErrorMsg );
 		Assert.True( m_dbu.ExistenceCheck( "mojiinfo", "glyphName", "B-90001", true ) );
 		Assert.False( m_dbu.ExistenceCheck( "mojiinfo", "glyphName", "O'x", true ) );
+		Assert.True( m_dbu.ExistenceCheck( "mojiinfo", "kakusuu", "7", false ) );
 		Assert.Null( m_dbu.EasySelectToDataTable( "mojiinfo", "kakusuu=99", null ) );
 		Assert.Equal( 2, m_dbu.EasySelectToDataTable( "ruiji", "ucs<>''", "ucs" ).Rows.Count );
 		Assert.Equal( "'O''x'", DBUtility.DbVal( "O'x", true ) );
 		Assert.Equal( "null", DBUtility.DbVal( "", true ) );
 		Assert.Equal( "null", DBUtility.DbVal( false, false ) );
 		Assert.Equal( 0, DBUtility.GetIntNullSafe( DBNull.Value ) );
+
+		// not open: the error, not a crash; a failed open leaves the next one free
+		Database db = new Database();
+		Assert.Null( db.Select( "select 1" ) );
+		Assert.Equal( "DBがオープンされていません。", db.ErrorMsg );
+		Assert.False( db.Open( "dsn=NONE;" ) );
+		Assert.True( db.Open( "dsn=CJK;UID=;PWD=;" ) );
 	}
 
 	[Fact]
@@ -319,10 +327,12 @@ public class FinderLibraryTests
 		Assert.Equal( "トランザクションが開始されていません。", dbu.ErrorMsg );
 		Assert.Equal( -1, m_dbu.Insert( "ruiji", "'0aaaa', '0bbbb'" ) );
 
+		Gui.Reset();		// a failed statement shows its box
 		dbu.BeginTransaction();
 		Assert.Equal( 1, dbu.Insert( "ruiji", "'0aaaa', '0bbbb'" ) );
-		Assert.Equal( 1, dbu.Update( "ruiji", "ucs2='0cccc'", "ucs='0aaaa'" ) );
-		Assert.Equal( 1, dbu.GetRowCount( "ruiji", "ucs2='0cccc'" ) );
+		Assert.Equal( 1, dbu.Insert( "ruiji", "ucs2, ucs", "'0bbbb', '0aaaa'" ) );
+		Assert.Equal( 2, dbu.Update( "ruiji", "ucs2='0cccc'", "ucs='0aaaa'" ) );
+		Assert.Equal( 2, dbu.GetRowCount( "ruiji", "ucs2='0cccc'" ) );
 		dbu.Rollback();
 		Assert.Equal( 0, dbu.GetRowCount( "ruiji", "ucs='0aaaa'" ) );
 

@@ -177,8 +177,8 @@ namespace TorleVio.Dev.Common.DB
             {
                 if( dt != null && dt.Rows.Count > 0 )
                 {
-                    string temp = ( string )dt.Rows[ 0 ][ iColName ];
-                    if( temp.Trim() == iValue.Trim() )
+                    string temp = dt.Rows[ 0 ][ iColName ].ToString();
+                    if( temp.Trim() == ( iValue ?? "" ).Trim() )
                     {
                         ret = true;
                     }
@@ -496,7 +496,7 @@ namespace TorleVio.Dev.Common.DB
 
             string sValues = "";
             string sColNames = "";
-            sColNames = iColNames + ",insertdate,updatedate,updateuser,updateip";
+            sColNames = iColNames;
             sValues = iValues + MakeInsertString();
             ret = m_db.Insert( iTableName, sColNames, sValues );
             if( ret < 1 )

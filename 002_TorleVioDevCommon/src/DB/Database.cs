@@ -138,6 +138,10 @@ namespace TorleVio.Dev.Common.DB
         m_ErrorMsg = ex.Message;
         m_isError = true;
       }
+      if ( !rc ) {
+        m_Connection.Dispose();
+        m_Connection = null;
+      }
 
       return rc;
     }
@@ -158,7 +162,7 @@ namespace TorleVio.Dev.Common.DB
       m_ErrorMsg = "";
       m_isError = false;
 
-      if ( m_Connection.State == System.Data.ConnectionState.Open ) {
+      if ( m_Connection?.State == System.Data.ConnectionState.Open ) {
         try {
           m_Connection.Close();
         } catch ( System.InvalidOperationException ex ) {
@@ -168,7 +172,7 @@ namespace TorleVio.Dev.Common.DB
           m_isError = true;
         }
       }
-      m_Connection.Dispose();
+      m_Connection?.Dispose();
       m_Connection = null;
       m_isOpen = false;
     }
@@ -185,7 +189,7 @@ namespace TorleVio.Dev.Common.DB
       m_isError = false;
 
       //--- DB接続チェック
-      if ( m_Connection.State != System.Data.ConnectionState.Open ) {
+      if ( m_Connection?.State != System.Data.ConnectionState.Open ) {
         m_ErrorMsg = "DBがオープンされていません。";
         m_isError = true;
         return null;
@@ -204,6 +208,8 @@ namespace TorleVio.Dev.Common.DB
         OdbcDataAdapter da = new OdbcDataAdapter(cmd);
         dt = new DataTable();
         rows = da.Fill(dt);
+        da.Dispose();
+        cmd.Dispose();
       } catch ( System.InvalidOperationException ex ) {
         m_ErrorMsg = ex.Message;
         m_isError = true;
@@ -237,7 +243,7 @@ namespace TorleVio.Dev.Common.DB
       bool rc = false;
 
       //--- DB接続チェック
-      if ( m_Connection.State != System.Data.ConnectionState.Open ) {
+      if ( m_Connection?.State != System.Data.ConnectionState.Open ) {
         m_ErrorMsg = "DBがオープンされていません。";
         m_isError = true;
         return rc;
@@ -253,6 +259,8 @@ namespace TorleVio.Dev.Common.DB
         }
         OdbcDataAdapter da = new OdbcDataAdapter(cmd);
         da.Fill(iDataTable);
+        da.Dispose();
+        cmd.Dispose();
         rc = true;
       } catch ( System.ArgumentNullException ex ) {
         System.Console.WriteLine( ex.Message );
@@ -277,7 +285,7 @@ namespace TorleVio.Dev.Common.DB
     public int Update(string iTableName, string iValues, string iWhere)
     {
       //--- DB未接続
-      if ( ( m_Connection.State != System.Data.ConnectionState.Open ) && ( m_isBT == true ) ) {
+      if ( ( m_Connection?.State != System.Data.ConnectionState.Open ) && ( m_isBT == true ) ) {
         return -1;
       }
 
@@ -297,7 +305,7 @@ namespace TorleVio.Dev.Common.DB
     public int Delete(string iTableName, string iWhere)
     {
       //--- DB未接続
-      if ( ( m_Connection.State != System.Data.ConnectionState.Open ) && ( m_isBT == true ) ) {
+      if ( ( m_Connection?.State != System.Data.ConnectionState.Open ) && ( m_isBT == true ) ) {
         return -1;
       }
 
@@ -317,7 +325,7 @@ namespace TorleVio.Dev.Common.DB
     public int Insert(string iTableName, string iValues)
     {
       //--- DB未接続
-      if ( ( m_Connection.State != System.Data.ConnectionState.Open ) && ( m_isBT == true ) ) {
+      if ( ( m_Connection?.State != System.Data.ConnectionState.Open ) && ( m_isBT == true ) ) {
         return -1;
       }
 
@@ -338,7 +346,7 @@ namespace TorleVio.Dev.Common.DB
     public int Insert(string iTableName, string iColNames, string iValues)
     {
       //--- DB未接続
-      if ( ( m_Connection.State != System.Data.ConnectionState.Open ) && ( m_isBT == true ) ) {
+      if ( ( m_Connection?.State != System.Data.ConnectionState.Open ) && ( m_isBT == true ) ) {
         return -1;
       }
 
@@ -435,7 +443,7 @@ namespace TorleVio.Dev.Common.DB
       m_isError = false;
 
       //--- DB接続チェック
-      if ( m_Connection.State != System.Data.ConnectionState.Open ) {
+      if ( m_Connection?.State != System.Data.ConnectionState.Open ) {
         m_ErrorMsg = "オープンされていません。";
         m_isError = true;
         return rows;
@@ -470,7 +478,7 @@ namespace TorleVio.Dev.Common.DB
       m_isError = false;
 
       //--- DB接続チェック
-      if ( m_Connection.State != System.Data.ConnectionState.Open ) {
+      if ( m_Connection?.State != System.Data.ConnectionState.Open ) {
         m_ErrorMsg = "オープンされていません。";
         m_isError = true;
         return rc;
