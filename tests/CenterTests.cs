@@ -71,8 +71,9 @@ public class CenterTests : IDisposable
 		Start( "" );
 		Assert.True( Gui.Pump( () => m_form.IsDisposed ) );
 		Assert.Contains( "フォントへの外字リンク数：2", Gui.Boxes[0] );
-		foreach( string[] others in new[] { new string[0], new[] { "ＭＳ 明朝" } } ) {	// no link, or a per-font one only
-			Link( null, others );
+		foreach( string[] others in new[] { new string[0], new[] { "ＭＳ 明朝" }, null } ) {	// no link, a per-font one only, or no EUDC key at all
+			if( others != null ) Link( null, others );
+			else Registry.CurrentUser.DeleteSubKeyTree( @"EUDC\932", false );
 			Start( "" );
 			Assert.True( Gui.Pump( () => m_form.IsDisposed ) );
 			Assert.Contains( "全てのフォントに外字がリンクされていないと処理できません。", Gui.Boxes[0] );

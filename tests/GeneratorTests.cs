@@ -115,6 +115,10 @@ public class GeneratorTests : IDisposable
 		EditorTests.MakeFile( m_melvavel );
 		Run( m_melvavel );
 		Assert.Contains( "対象外字のEUFファイルが存在しません。", Gui.Boxes[0] );
+		Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree( @"EUDC\932", false );	// no link at all
+		Run( m_melvavel );
+		Assert.Contains( "対象外字のEUFファイルが存在しません。", Gui.Boxes[0] );
+		CenterTests.Link( m_dir + "/EUDC.TTE" );
 
 		// an EUF glyph of another size stops the verification, which names the EUF and why
 		using( MelvavelStream s = new MelvavelStream( m_melvavel, 64, true ) ) s.Delete( '\uE000' );

@@ -37,6 +37,12 @@ namespace TorleVio.Dev.Common
         public static string GetNowEudcFile( ref int oSubKesCount )
         {
             Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey( @"EUDC\932" );
+            // 外字のリンクが一度も無いユーザーにはキー自体が無い
+            if( key == null )
+            {
+                oSubKesCount = 0;
+                return null;
+            }
             oSubKesCount = key.ValueCount;
             string stEudcFile = ( string )key.GetValue( "SystemDefaultEUDCFont" );
             key.Close();

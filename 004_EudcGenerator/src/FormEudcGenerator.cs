@@ -460,7 +460,10 @@ namespace EudcGenerator
 				m_EufPath = MelvavelUtility.GetNowEudcFile();	// *.TTE か *.EUF を返す
 				// A bare "EUDC.TTE" is taken from the Fonts folder. Any other path has its
 				// three-letter extension replaced, e.g. "D:\f\EUDC.TTE" becomes "D:\f\EUDC.EUF".
-				if( m_EufPath.ToUpper()=="EUDC.TTE" )
+				// No link at all leaves no EUF, refused below.
+				if( m_EufPath == null )
+					m_EufPath = "";
+				else if( m_EufPath.ToUpper()=="EUDC.TTE" )
 					m_EufPath = MelvavelUtility.GetFontsFolderPath()+@"\EUDC.EUF";
 				else
 					m_EufPath= m_EufPath.Substring( 0 ,m_EufPath.Length-3 ) + "EUF";
