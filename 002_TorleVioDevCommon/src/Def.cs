@@ -38,9 +38,9 @@ namespace TorleVio.Dev.Common {
 				// Stored as hex without a prefix, e.g. "E757" becomes U+E757.
 				GAIJI_END_ADDR = (char)Convert.ToInt32(st, 16);
 				st = Config.AppSettings.Settings["BW_BRIGHTNESS"].Value;
-				// float.Parse follows the current culture, so "0.7" depends on its decimal
-				// separator.
-				BW_BRIGHTNESS = float.Parse(st);
+				// Written as "0.7", so read in the invariant culture, whatever the current one's
+				// decimal separator.
+				BW_BRIGHTNESS = float.Parse(st, System.Globalization.CultureInfo.InvariantCulture);
 				st = Config.AppSettings.Settings["DEFAULT_BITMAPSIZE"].Value;
 				DEFAULT_BITMAPSIZE = int.Parse(st);
 				string work = Config.AppSettings.Settings["TTE_DRAW_CLIP_POINT"].Value;

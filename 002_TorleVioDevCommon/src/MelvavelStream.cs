@@ -9,8 +9,8 @@ namespace TorleVio.Dev.Common {
 		#region 定数定義
 
 		/// <summary>
-		/// Written as ASCII and read back as Shift_JIS; both decode these 16 bytes the same way.
-		/// Its length, 16, is the offset of the two size bytes.
+		/// Written as ASCII and read back as Shift_JIS; both decode these 21 bytes the same way.
+		/// Its length, 21, is the offset of the two size bytes.
 		/// </summary>
 		private const string cons_head = "MELVAVEL bitmap data.";
 
@@ -112,8 +112,8 @@ namespace TorleVio.Dev.Common {
 			}
 		}
 		/// <summary>
-		/// Layout: 16-byte header, 2 size bytes, then 6400 records of [update flag, exists flag,
-		/// size*size/8 bitmap bytes]. For size 64: 18 + 6400 * 514 = 3,289,618 bytes.
+		/// Layout: 21-byte header, 2 size bytes, then 6400 records of [update flag, exists flag,
+		/// size*size/8 bitmap bytes]. For size 64: 23 + 6400 * 514 = 3,289,623 bytes.
 		/// </summary>
 		private void CreateInitialFile() {
 			// i records which step failed, for the error message.
@@ -166,7 +166,7 @@ namespace TorleVio.Dev.Common {
 			byte[] NoUpdate = {cons_NoUpdate};
 			try {
 				// Record offset = header + index * (bitmap + 2 flags) + 2 size bytes. E.g. size
-				// 64, code E001: 16 + 1 * 514 + 2 = 532.
+				// 64, code E001: 21 + 1 * 514 + 2 = 537.
 				int seek = cons_head.Length + (iUnicode - 0xE000) * (isize + 2) + 2;
 				Seek(seek, System.IO.SeekOrigin.Begin);
 				if (isUpdate) {

@@ -66,9 +66,13 @@ namespace TorleVio.Dev.Common
 					IntPtr	hInstance = Api.GetWindowLong( m_ownerWindow.Handle, GWL_HINSTANCE );
 					IntPtr	pId = Api.GetCurrentThreadId();
 					// A CBT hook on the current thread catches the message box as it activates, so
-					// it can be moved over the owner.
-					m_hHook = Api.SetWindowsHookEx( Api.WH_CBT, new Api.HOOKPROC( this.HookProc ), hInstance, pId );
-					return MessageBox.Show( m_ownerWindow, messageBoxText, caption, button, icon, dfbutton );
+					// it can be moved over the owner. The delegate is kept alive until the box closes,
+					// since the native hook holds only a pointer to it.
+					Api.HOOKPROC	hookProc = new Api.HOOKPROC( this.HookProc );
+					m_hHook = Api.SetWindowsHookEx( Api.WH_CBT, hookProc, hInstance, pId );
+					DialogResult	result = MessageBox.Show( m_ownerWindow, messageBoxText, caption, button, icon, dfbutton );
+					GC.KeepAlive( hookProc );
+					return result;
 				}
 				catch( Exception )
 				{}

@@ -168,6 +168,8 @@ namespace TorleVio.Dev.Common
 				this.Seek( lLocaOfs, SeekOrigin.Begin );
 				this.Read( bWork, 0, unitbyte );
 				m_GlyfTbl[i] = Byte2Int( bWork, unitbyte );
+				// 2-byte loca entries hold the offset divided by 2
+				if( forleave == 0 ) m_GlyfTbl[i] *= 2;
 				if( lGlyfBase == m_GlyfTbl[i] )
 				{
 					m_GlyfTbl[i] = 0;
@@ -178,8 +180,7 @@ namespace TorleVio.Dev.Common
 				}
 				if( m_GlyfTbl[i] != 0 )
 				{
-					// Nonzero entries become absolute file positions; with 2-byte loca entries the
-					// raw value is not scaled by 2.
+					// Nonzero entries become absolute file positions.
 					m_GlyfTbl[i] += glyfOfs;
 				}
 				lLocaOfs -= unitbyte;
