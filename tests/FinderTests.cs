@@ -137,6 +137,14 @@ public class FinderTests : IDisposable
 		Bitmap glyph = (Bitmap)( (PictureBox)Gui.Field( details, "pictureBox1" ) ).Image;
 		Assert.True( glyph.GetPixel( glyph.Width / 2, glyph.Height / 2 ).A > 0 );	// the stroke through the middle
 		Assert.Equal( "1/3 頁", ( (ToolStripStatusLabel)Gui.Field( details, "toolStripStatusLabelPage" ) ).Text );
+		// a click on a row shows that row's hint (the pointer kept off the list, which a tip shown under it would leave)
+		Cursor.Position = new Point( 1023, 767 );
+		Control tip = (Control)Gui.Field( Gui.Call( details, "GetToolTip" ), "tooltip_window" );
+		foreach( Tuple<int, string> row in new[] { Tuple.Create( 1, "部首名：" ), Tuple.Create( 2, "UCSコード" ), Tuple.Create( 8, "音読みは片仮名" ) } ) {
+			info.SelectedIndex = row.Item1;
+			Gui.Call( info, "OnMouseClick", new MouseEventArgs( MouseButtons.Left, 1, 0, 0, 0 ) );
+			Assert.StartsWith( row.Item2, tip.Text );
+		}
 
 		// the radical row is last drawn with the page's own radical
 		string drawn = null;

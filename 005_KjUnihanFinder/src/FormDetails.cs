@@ -440,7 +440,7 @@ namespace KjUnihanFinder
 				// The current glyph goes in first, so it becomes page 1 of the result and a count
 				// above 1 means at least one other glyph was found.
 				m_glyphList.Add(m_glist[m_page - 1]);
-				DataTable dt = m_dbu.EasySelectToDataTable("ruiji", "ucs = '" + EscapeSql(m_ucs) + "'", "");
+				DataTable dt = m_dbu.EasySelectToDataTable("ruiji", "ucs = '" + EscapeSql(m_ucs) + "'", "") ?? new DataTable();
 				DataTable dt2 = null;
 				foreach ( DataRow dr in dt.Rows )
 				{
@@ -522,9 +522,9 @@ namespace KjUnihanFinder
 							{
 								m_glyphList.Add(dr["glyphName"].ToString());
 							}
+							dt.Dispose();
+							dt = null;
 						}
-						dt.Dispose();
-						dt = null;
 					}
 					Cursor.Current = Cursors.Default;
 				}

@@ -243,10 +243,10 @@ namespace KjUnihanFinder {
 			String[] tx	= obj.ToString().Split('\t');
 			SolidBrush fill = null;
               
-			// This matches only the exact Selected state. A selected item that also has focus or
-			// other flags is drawn with the fore color.
+			// This matches only the exact Selected state, drawn over the highlight. A selected item
+			// that also has focus or other flags is drawn with the fore color.
 			if (e.State == DrawItemState.Selected) {
-				fill = new SolidBrush(e.BackColor);
+				fill = new SolidBrush(SystemColors.HighlightText);
 			} else {
 				fill = new SolidBrush(e.ForeColor);
 			}
@@ -393,11 +393,11 @@ namespace KjUnihanFinder {
 			// The parent must be a FormDetails, or this cast throws.
 			ToolTip	tp	= ((FormDetails)Parent).GetToolTip();
 			switch(idx) {
-			case 0:
+			case 8:
 				tp.Show("音読みは片仮名、訓読みは平仮名", this);
 				break;
 
-			case 2:
+			case 1:
 				String	str	= "";
 				for (int i = 0; i < m_busyNameList.Count; i++) {
 					if (str != "") {
@@ -408,15 +408,15 @@ namespace KjUnihanFinder {
 				tp.Show("部首名：" + str, this);
 				break;
 
-			case 3:
+			case 2:
 				tp.Show("UCSコード", this);
 				break;
 
-			case 4:
+			case 3:
 				tp.Show("JIS X 0213:2004の面区点コード", this);
 				break;
 
-			case 5:
+			case 4:
 				tp.Show("JIS X 0212:1990の区点コード", this);
 				break;
 

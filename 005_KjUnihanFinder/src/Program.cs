@@ -89,6 +89,7 @@ namespace KjUnihanFinder
 				}
 				catch ( Exception ex )
 				{
+					con.Close();
 					r = "文字データテーブルが確認できません。\n接続DBのタイプ（SQL Server/Access-MDB）が正しいか、ODBCデータソースが正しいか確認して下さい。\n\n" + ex.Message.ToString();
 				}
 			}
@@ -172,6 +173,7 @@ namespace KjUnihanFinder
 						font.Dispose();
 						pen.Dispose();
 					}	
+					g.Dispose();
 				}
 			}
 
