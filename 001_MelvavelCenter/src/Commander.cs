@@ -189,12 +189,11 @@ namespace MelvavelCenter
 			}
 			if( proc != null )
 			{
-				proc.EnableRaisingEvents = true;
 				this.m_MelvavelEditorBusy = true;
-				// The handler is attached after EnableRaisingEvents and the busy flag are set. If
-				// the editor has already exited by then, Exited may never be seen and the flag
-				// stays true, blocking the generator and CopyMELVAVEL until this object is recreated.
+				// The handler is attached before EnableRaisingEvents, so an editor that has already
+				// exited by then still raises Exited and clears the busy flag.
 				proc.Exited += new EventHandler( this.ExecMelvavelEditor );
+				proc.EnableRaisingEvents = true;
 			} 
 
 			return;

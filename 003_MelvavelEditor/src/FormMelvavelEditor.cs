@@ -669,6 +669,7 @@ namespace MelvavelEditor
 					g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 					g.DrawImage( bmp, 0, 0, wk.Width, wk.Height );
 					g.Dispose();
+					bmp.Dispose();
 					BmpUtil.TransformToMono( wk, ref ioBitmap );
 					wk.Dispose();
 					return	true;

@@ -768,7 +768,7 @@ namespace EudcGenerator
 								Thread.Sleep(5);
 						}
 						else {
-							m_ErrMessage="外字管理ファイル読込に失敗しました。(rinf="+ ret.ToString() +")\n詳細："+ s_CodeGetter.ErrMessage;
+							m_ErrMessage="外字管理ファイル読込に失敗しました。(rinf="+ ret.ToString() +")\n詳細："+ s_MelvavelStream.ErrMessage;
 							m_State = State.Err;
 							break;
 						}
