@@ -10,7 +10,7 @@ using TorleVio.Dev.Common;
 using TorleVio.Dev.Common.DB;
 using Xunit;
 
-/// <summary>KjUnihanFinder on the sample database (005_KjUnihanFinder/db, DSN CJK).</summary>
+/// <summary>KjUnihanFinder on the sample database (KjUnihanFinder/db, DSN CJK).</summary>
 public class FinderTests : IDisposable
 {
 	FormList m_list;
