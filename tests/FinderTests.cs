@@ -133,7 +133,7 @@ public class FinderTests : IDisposable
 		ListBox info = (ListBox)Gui.Field( details, "listBox1" );
 		Assert.Contains( "UCSコード(Unicode)\tU+58EB", info.Items.Cast<object>() );
 		Assert.Contains( "JIS X 0213:2004\t1-27-46", info.Items.Cast<object>() );
-		Assert.Equal( 1, ( (System.Collections.IList)Gui.Field( info, "m_bysuList" ) ).Count );
+		Assert.Equal( 1, ( (System.Collections.IList)Gui.Field( info, "m_busyuList" ) ).Count );
 		Bitmap glyph = (Bitmap)( (PictureBox)Gui.Field( details, "pictureBox1" ) ).Image;
 		Assert.True( glyph.GetPixel( glyph.Width / 2, glyph.Height / 2 ).A > 0 );	// the stroke through the middle
 		Assert.Equal( "1/3 頁", ( (ToolStripStatusLabel)Gui.Field( details, "toolStripStatusLabelPage" ) ).Text );

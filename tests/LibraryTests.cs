@@ -54,11 +54,11 @@ public class MelvavelStreamTests : IDisposable
 			Assert.Equal( '\uE002', info.lastAddr );
 
 			byte[] record = new byte[514];
-			Assert.True( s.GetRecode( '\uE002', ref record ) );
+			Assert.True( s.GetRecord( '\uE002', ref record ) );
 			Assert.True( s.Delete( '\uE002' ) );
 			Assert.Equal( 10, s.GetBitmapData( '\uE002', ref back ) );
 			Assert.Equal( blank, back );
-			Assert.True( s.SetRecode( '\uE002', ref record ) );
+			Assert.True( s.SetRecord( '\uE002', ref record ) );
 			Assert.Equal( 11, s.GetBitmapData( '\uE002', ref back ) );
 			Assert.Equal( glyph, back );
 

@@ -385,12 +385,12 @@ namespace EudcGenerator
 		private string m_ErrMessage="";						// エラーメッセージ発生時の内容格納場所
 		private string m_MelvavelPath="";							// MELVAVEL-EUDCデータファイル
 		private string m_EufPath="";							// EUF-EUDC保存パス
-		private int s_SaveBitmapSize;							// ベリファイ用の画像サイズ
+		private int m_SaveBitmapSize;							// ベリファイ用の画像サイズ
 		private State m_State;								// 実行状態
 		private int m_count;									// 進行度・外字カウンタ
 		private int m_UpdateCount;							// 実質作成された外字カウンタ
 		private MyClipboardViewer m_viewer;					// クリップボード監視
-		private bool m_vewerWait;								// クリップボード更新待ちフラグ
+		private bool m_viewerWait;								// クリップボード更新待ちフラグ
 		private int m_unMatchCnt;								// ベリファイ不整合件数
 
 		/// <summary>
@@ -418,7 +418,7 @@ namespace EudcGenerator
 		// ClipboardViewerで画像取り込み検出用
 		private void OnClipBoardChanged( object sender ,ClipboardEventArgs args )
 		{
-			m_vewerWait = false;
+			m_viewerWait = false;
 		}
 
 		// 親プロセスとのやりとり用INVOKE
@@ -603,16 +603,16 @@ namespace EudcGenerator
 			Clipboard.Clear();
 			// The flag is raised after Clear so the change notice caused by Clear itself is not
 			// taken for the new image; OnClipBoardChanged lowers it.
-			m_vewerWait	= true;
+			m_viewerWait	= true;
 			Clipboard.SetData("DeviceIndependentBitmap", msBmp);
 			Application.DoEvents();
 
 			// チェックしつつ、イベント通知を待つ≒クリップボードが更新されることを待つ
-			for( ; m_vewerWait==true && tryCnt>0; tryCnt-=1 ) {
+			for( ; m_viewerWait==true && tryCnt>0; tryCnt-=1 ) {
 				Thread.Sleep(10);
 				Application.DoEvents();
 			}
-			ret = !m_vewerWait;
+			ret = !m_viewerWait;
 
 			msTotal.Dispose();
 			msBmp.Dispose();
@@ -788,7 +788,7 @@ namespace EudcGenerator
 			Api.PostMessage( s_hWndEudcEdit ,0x10 ,IntPtr.Zero ,IntPtr.Zero );
 
 			// ベリファイ用に画像サイズを保存しておく
-			s_SaveBitmapSize = s_MelvavelStream!=null ? s_MelvavelStream.BitmapSize : 0;
+			m_SaveBitmapSize = s_MelvavelStream!=null ? s_MelvavelStream.BitmapSize : 0;
 
 			// リソース解放
 			if( s_CodeGetter!=null )	s_CodeGetter.Dispose();
@@ -997,7 +997,7 @@ namespace EudcGenerator
 			if( m_State == State.Completed ) {
 				// Opened with the size saved by MakeEudc, since s_MelvavelStream has already been
 				// released.
-				melvavelStream = new MelvavelStream( m_MelvavelPath ,s_SaveBitmapSize ,true );
+				melvavelStream = new MelvavelStream( m_MelvavelPath ,m_SaveBitmapSize ,true );
 				if( melvavelStream.beSet == false ) {
 					m_ErrMessage="照合時、外字管理ファイル読込の準備に失敗しました。\n詳細："+ melvavelStream.ErrMessage;
 					m_State = State.Err;
@@ -1005,7 +1005,7 @@ namespace EudcGenerator
 			}
 			if( m_State == State.Completed ) {
 				// One bit per pixel: a size of 64 gives 64 × 64 / 8 = 512 bytes.
-				int dataSize = s_SaveBitmapSize * s_SaveBitmapSize / 8;
+				int dataSize = m_SaveBitmapSize * m_SaveBitmapSize / 8;
 				byte[] mapData = new byte[ dataSize ];
 
 				// プログレスバー
@@ -1045,7 +1045,7 @@ namespace EudcGenerator
 						}
 
 						// 同じサイズと前提
-						else if( retc == s_SaveBitmapSize ) {
+						else if( retc == m_SaveBitmapSize ) {
 							for( int i=0; i<dataSize; i++ ) {
 								if( mapData[i] != eufData[i] ) {
 									matched = false;

@@ -558,12 +558,12 @@ namespace KjUnihanFinder
 		/// <param name="iOrder"></param>
 		/// <param name="iGlyphNames"></param>
 		/// <param name="iMode"></param>
-		/// <param name="iIsDatiil"></param>
-		private void showRefind(string iWhere, string iOrder, string[] iGlyphNames, MODE iMode, bool iIsDatiil)
+		/// <param name="iIsDetail"></param>
+		private void showRefind(string iWhere, string iOrder, string[] iGlyphNames, MODE iMode, bool iIsDetail)
 		{
 			// True opens another detail window over the given names. False opens a list window
 			// built from the SQL clause and order.
-			if ( iIsDatiil)
+			if ( iIsDetail)
 			{
 				FormDetails newDetail = new FormDetails(m_parent, m_mjSizeA, m_mjSizeB, iGlyphNames, iMode);
 				newDetail.Show();
@@ -578,18 +578,18 @@ namespace KjUnihanFinder
 
 		protected void AddGlyphList(string iGlyph)
 		{
-			bool isVitalAdd = false;
+			bool isListed = false;
 			// Linear scan that keeps m_glyphList free of duplicates while preserving insertion
 			// order.
 			foreach ( string buf in m_glyphList )
 			{
 				if ( buf.CompareTo(iGlyph) == 0 )
 				{
-					isVitalAdd = true;
+					isListed = true;
 					break;
 				}
 			}
-			if ( !isVitalAdd )
+			if ( !isListed )
 			{
 				m_glyphList.Add(iGlyph);
 			}

@@ -116,7 +116,7 @@ namespace KjUnihanFinder {
 					// Every viewer in the clipboard chain must pass WM_DRAWCLIPBOARD on to the
 					// next one, or later viewers stop hearing about changes. A zero handle means
 					// this window is last in the chain.
-					if ((int)nextHandle != 0) {
+					if (nextHandle != IntPtr.Zero) {
 						Api.SendMessage (nextHandle, (uint)msg.Msg, msg.WParam, msg.LParam);
 					}
 					break;
@@ -127,7 +127,7 @@ namespace KjUnihanFinder {
 					// other removal notice is forwarded down the chain.
 					if (msg.WParam == nextHandle) {
 						nextHandle = msg.LParam;
-					} else if ((int)nextHandle != 0) {
+					} else if (nextHandle != IntPtr.Zero) {
 						Api.SendMessage (nextHandle, (uint)msg.Msg, msg.WParam, msg.LParam);
 					}
 					break;
@@ -150,7 +150,7 @@ namespace KjUnihanFinder {
 		const int	cons_p1	= 150;
 
 		//--------------------------------------------------------------
-		private List<Byte[]>	m_bysuList		= new List<Byte[]>();
+		private List<Byte[]>	m_busyuList		= new List<Byte[]>();
 		private List<String>	m_busyNameList	= new List<String>();
 
 		//--------------------------------------------------------------
@@ -263,14 +263,14 @@ namespace KjUnihanFinder {
 			e.Graphics.DrawString(tx[1], e.Font, fill, rc);
 			
 			if (e.Index == 1) {
-				for (int i = 0; i < m_bysuList.Count; i++) {
+				for (int i = 0; i < m_busyuList.Count; i++) {
 					// Each image moves 34 pixels right, which is 32 of image plus a 2-pixel gap.
 					// The first image already starts 34 pixels past the start of the value column.
 					rc.Offset(34, 0);
 					Bitmap	bp	= new Bitmap(32, 32);
 
-					Byte[]	bysuData	= this.m_bysuList[i];
-					BmpUtil.TransformToMono(32, ref bysuData, ref bp);
+					Byte[]	busyuData	= this.m_busyuList[i];
+					BmpUtil.TransformToMono(32, ref busyuData, ref bp);
 					e.Graphics.DrawImage(bp, new Point(rc.X, rc.Y));
 					bp.Dispose( );
 				}
@@ -339,7 +339,7 @@ namespace KjUnihanFinder {
 		/// <param name="iData">部首データ</param>
 		/// <param name="iName">部首名</param>
 		public void SetBusyuData(byte[] iData, string iName) {
-			m_bysuList.Add(iData);
+			m_busyuList.Add(iData);
 			m_busyNameList.Add(iName);
 		}
 
@@ -350,10 +350,10 @@ namespace KjUnihanFinder {
 		public void ResetBusyuData() {
 			// Radical images stay until this is called, so the caller resets them before adding
 			// the radicals of the next character.
-			for(int i=0; i < m_bysuList.Count; i++) {
-				m_bysuList[i]	= null;
+			for(int i=0; i < m_busyuList.Count; i++) {
+				m_busyuList[i]	= null;
 			}
-			m_bysuList.Clear();
+			m_busyuList.Clear();
 
 			m_busyNameList.Clear();
 		}
@@ -370,7 +370,7 @@ namespace KjUnihanFinder {
 			
 			IndexFromPoint(p);	// 未使用・・・
 
-			ShwoToolTip(SelectedIndex);
+			ShowToolTip(SelectedIndex);
 		}
 
 		//--------------------------------------------------------------
@@ -381,7 +381,7 @@ namespace KjUnihanFinder {
 		protected override void OnMouseLeave(EventArgs e) {
 			base.OnMouseLeave(e);
 
-			ShwoToolTip(-1);
+			ShowToolTip(-1);
 		}
 
 		//--------------------------------------------------------------
@@ -389,7 +389,7 @@ namespace KjUnihanFinder {
 		/// ツールチップの表示
 		/// </summary>
 		/// <param name="idx">表示する項目の位置</param>
-		public void ShwoToolTip(int idx) {
+		public void ShowToolTip(int idx) {
 			// The parent must be a FormDetails, or this cast throws.
 			ToolTip	tp	= ((FormDetails)Parent).GetToolTip();
 			switch(idx) {

@@ -60,7 +60,7 @@ namespace MelvavelEditor
 
 
 		private bool m_is1St = true;
-		private char	m_curentCode;
+		private char	m_currentCode;
 		private bool	m_dirty;
 		private bool	m_rollback;
 
@@ -85,10 +85,9 @@ namespace MelvavelEditor
 		private void FormMelvavelEditor_Load( object sender, EventArgs e )
 		{
 
-			IntPtr	hwnd = new HandleRef( this, this.Handle ).Handle;
 			// Loading is posted so that it runs from the message loop after Load has returned.
 			// Every failure there posts USER_EXIT instead of closing directly.
-			Api.PostMessage( hwnd, (uint)USER_INIT, IntPtr.Zero, IntPtr.Zero ); 
+			Api.PostMessage( this.Handle, (uint)USER_INIT, IntPtr.Zero, IntPtr.Zero ); 
 			Icon	=	MelvavelUtility.GetMelvavelIcon1();
 		}
 
@@ -122,15 +121,14 @@ namespace MelvavelEditor
 		protected override void WndProc( ref Message m )
 		{
 			if ( m.Msg == WM_SYSCOMMAND ) {
-				IntPtr wParam = m.WParam;
 				// The low word of wParam carries the chosen system menu ID.
-				if ( ( (wParam.ToInt32() & 0x0FFFF) ) == MENU_UNDO ) {
+				if ( ( (m.WParam.ToInt32() & 0x0FFFF) ) == MENU_UNDO ) {
 					OnUndo();
 				}else if ( ( (m.WParam.ToInt32() & 0x0FFFF) ) == MENU_REDO ) {
 					OnRedo();
 				}
 			}else if ( m.Msg == USER_INIT ) {
-				IntPtr	thisWind = new HandleRef( this, this.Handle ).Handle;
+				IntPtr	thisWind = this.Handle;
 
 				// ウィンドウのプロパティセットでカスタマイズOPENじゃないことを示す
 				Api.SetProp( thisWind, _APPL_MUTEX_MELVAVEL, (System.IntPtr)1 );
@@ -216,7 +214,7 @@ namespace MelvavelEditor
 				Opacity = 100;
 
 			}else if ( m.Msg == USER_EXIT ) {
-				IntPtr	thisWind = new HandleRef( this, this.Handle ).Handle;
+				IntPtr	thisWind = this.Handle;
 				Api.RemoveProp( thisWind, _APPL_MUTEX_MELVAVEL );
 				if ( m_ErrMessage != "" ) {
 					MsgBox.Show( this, m_ErrMessage, "エラー",
@@ -317,7 +315,7 @@ namespace MelvavelEditor
 
 			char	unicode = Mousepos2code( e.X, e.Y );
 			// The code is kept for the paste and delete handlers, which run after the menu closes.
-			m_curentCode = unicode;
+			m_currentCode = unicode;
 			bool	isOnEudc = m_ist.ValidCode( unicode );		// 範囲外かどうか
 			ToolStripMenuItemCopy.Enabled = isOnEudc;
 			ToolStripMenuItemDel.Enabled = isOnEudc;
@@ -393,7 +391,7 @@ namespace MelvavelEditor
 		//	コピーメニュー処理
 		private void ToolStripMenuItemCopy_Click( object sender, EventArgs e )
 		{
-			// Monochorome
+			// Monochrome
 			Bitmap	wk = null;
 			// This copies the image captured when the menu opened, converted to monochrome.
 			BmpUtil.TransformToMono( ToolStripMenuItemCopy.Image as Bitmap, ref wk );
@@ -445,7 +443,7 @@ namespace MelvavelEditor
 					}
 				}
 				bmp.Dispose();
-				MelvavelUpdate( m_curentCode, ref bmpData );
+				MelvavelUpdate( m_currentCode, ref bmpData );
 			}
 		}
 		#endregion
@@ -455,7 +453,7 @@ namespace MelvavelEditor
 		{
 			// A null bitmap tells MelvavelUpdate to delete the glyph.
 			byte[]	bmpData = null;
-			MelvavelUpdate( m_curentCode, ref bmpData );
+			MelvavelUpdate( m_currentCode, ref bmpData );
 		}
 
 
@@ -702,8 +700,8 @@ namespace MelvavelEditor
 				byte[]	rec_org = new byte[size+2];
 				// The current record is read before the write so undo can restore it. It is two
 				// bytes longer than the bitmap data.
-				m_ist.GetRecode( iUnicode, ref rec_org );
-				m_undo.AddUnod( iUnicode, ref rec_org, ref bmpData );
+				m_ist.GetRecord( iUnicode, ref rec_org );
+				m_undo.AddUndo( iUnicode, ref rec_org, ref bmpData );
 			}
 
 			// 更新
@@ -761,7 +759,7 @@ namespace MelvavelEditor
 				byte[]	rec_org = new byte[size+2];
 				// Undo restores the whole stored record, while redo writes only the bitmap data.
 				char	unicode = m_undo.DoUndo( ref rec_org );
-				m_ist.SetRecode( unicode, ref rec_org );
+				m_ist.SetRecord( unicode, ref rec_org );
 				RedrawList();
 			}
 		}

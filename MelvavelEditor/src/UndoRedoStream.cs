@@ -58,7 +58,7 @@ namespace MelvavelEditor
     /// <param name="iUnicode">UNICODE</param>
     /// <param name="iOldRecord">旧ビットマップ情報（外部ID "-2" のデータ）</param>
     /// <param name="iNewBitdata">新ビットマップ情報（nullは全白である事を示す）</param>
-    public void AddUnod(char iUnicode, ref byte[] iOldRecord, ref byte[] iNewBitdata)
+    public void AddUndo(char iUnicode, ref byte[] iOldRecord, ref byte[] iNewBitdata)
     {
       // The old record must be the bitmap plus two leading bytes, or the fixed record size would
       // be broken.

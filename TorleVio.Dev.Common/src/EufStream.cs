@@ -59,7 +59,7 @@ namespace TorleVio.Dev.Common {
 						this.Seek(m_bitmapTblAddr - 6, SeekOrigin.Begin);
 						Read(b, 0, 4);
 						m_StartAddr = (char)(b[0]+(b[1]<<8));
-						if (m_StartAddr != 0xE000) {
+						if (m_StartAddr != Def.GAIJI_START_ADDR) {
 							throw new System.Exception("外字の開始アドレスが E000 ではありません。 Start Addr["+Convert.ToString ((int)m_StartAddr, 16)+"]");
 						}
 						m_EndAddr = (char)(b[2]+(b[3]<<8));

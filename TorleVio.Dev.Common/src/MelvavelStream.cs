@@ -76,8 +76,8 @@ namespace TorleVio.Dev.Common {
 		/// record for every code in it.
 		/// </summary>
 		protected override void InitialSetting() {
-			m_StartAddr = '\uE000';
-			m_EndAddr	= '\uF8FF';
+			m_StartAddr = Def.GAIJI_START_ADDR;
+			m_EndAddr	= Def.GAIJI_UNICODE_END_ADDR;
 
 			if (m_readOnly) {
 				if (CanRead && CanSeek) {
@@ -132,7 +132,7 @@ namespace TorleVio.Dev.Common {
 				tmp[1] = (byte)(m_bitmapSize / 0x100);  // Height
 				Write(tmp, 0, 2);
 				i++;
-				for (char iUnicode = '\uE000'; iUnicode <= '\uF8FF'; iUnicode ++) {
+				for (char iUnicode = m_StartAddr; iUnicode <= m_EndAddr; iUnicode ++) {
 					tmp[0] = cons_NoUpdate;		// 更新フラグ
 					tmp[1] = cons_Invalid;		// 存在フラグ
 					Write(tmp, 0, 2);
@@ -167,7 +167,7 @@ namespace TorleVio.Dev.Common {
 			try {
 				// Record offset = header + index * (bitmap + 2 flags) + 2 size bytes. E.g. size
 				// 64, code E001: 21 + 1 * 514 + 2 = 537.
-				int seek = cons_head.Length + (iUnicode - 0xE000) * (isize + 2) + 2;
+				int seek = cons_head.Length + (iUnicode - Def.GAIJI_START_ADDR) * (isize + 2) + 2;
 				Seek(seek, System.IO.SeekOrigin.Begin);
 				if (isUpdate) {
 					Write(Update, 0, 1);
@@ -190,7 +190,7 @@ namespace TorleVio.Dev.Common {
 			byte[] NoUpdate = {cons_NoUpdate};
 			try {
 				for (char iUnicode = m_StartAddr; iUnicode <= m_EndAddr; iUnicode ++) {
-					int seek = cons_head.Length + (iUnicode - 0xE000) * (isize + 2) + 2;
+					int seek = cons_head.Length + (iUnicode - Def.GAIJI_START_ADDR) * (isize + 2) + 2;
 					Seek(seek, System.IO.SeekOrigin.Begin);
 					Write(NoUpdate, 0, 1);
 				}
@@ -227,7 +227,7 @@ namespace TorleVio.Dev.Common {
 			bool ret = false;
 			try {
 				int isize = m_bitmapSize * m_bitmapSize / 8;
-				int seek = cons_head.Length + (iUnicode - 0xE000) * (isize + 2) + 2;
+				int seek = cons_head.Length + (iUnicode - Def.GAIJI_START_ADDR) * (isize + 2) + 2;
 				Seek(seek, System.IO.SeekOrigin.Begin);
 				#region 引数チェック(サイズ)
 				// Checked after the seek but before any write, so a wrong length leaves the record
@@ -254,7 +254,7 @@ namespace TorleVio.Dev.Common {
 			bool ret = false;
 			try {
 				int isize = m_bitmapSize * m_bitmapSize / 8;
-				int seek = cons_head.Length + (iUnicode - 0xE000) * (isize + 2) + 2;
+				int seek = cons_head.Length + (iUnicode - Def.GAIJI_START_ADDR) * (isize + 2) + 2;
 				Seek(seek, System.IO.SeekOrigin.Begin);
 				byte[] tmp = { cons_Update, cons_Invalid };
 				Write(tmp, 0, 2);
@@ -288,7 +288,7 @@ namespace TorleVio.Dev.Common {
 			int ret = -1;
 			try {
 				int isize = oBitmapData.Length;
-				int seek = cons_head.Length + (iUnicode - 0xE000) * (isize + 2) + 2;
+				int seek = cons_head.Length + (iUnicode - Def.GAIJI_START_ADDR) * (isize + 2) + 2;
 				Seek(seek, System.IO.SeekOrigin.Begin);
 				byte[] tmp = new byte[2];
 				Read(tmp, 0, 2);
@@ -333,7 +333,7 @@ namespace TorleVio.Dev.Common {
 			bool ret = false;
 			try {
 				int isize = m_bitmapSize * m_bitmapSize / 8;
-				int seek = cons_head.Length + (iUnicode - 0xE000) * (isize + 2) + 2;
+				int seek = cons_head.Length + (iUnicode - Def.GAIJI_START_ADDR) * (isize + 2) + 2;
 				Seek(seek, System.IO.SeekOrigin.Begin);
 				byte[] tmp = new byte[2];
 				Read(tmp, 0, 2);
@@ -363,7 +363,7 @@ namespace TorleVio.Dev.Common {
 		/// <summary>
 		/// oRecord is read starting at the flag bytes, so a full record is size*size/8 + 2 bytes.
 		/// </summary>
-		public bool GetRecode(char iUnicode, ref byte[] oRecord) {
+		public bool GetRecord(char iUnicode, ref byte[] oRecord) {
 			if (!m_beSet || (m_bitmapSize == 0)) {
 				return false;
 			}
@@ -375,7 +375,7 @@ namespace TorleVio.Dev.Common {
 			bool ret = false;
 			try {
 				int isize = m_bitmapSize * m_bitmapSize / 8;
-				int seek = cons_head.Length + (iUnicode - 0xE000) * (isize + 2) + 2;
+				int seek = cons_head.Length + (iUnicode - Def.GAIJI_START_ADDR) * (isize + 2) + 2;
 				Seek (seek, System.IO.SeekOrigin.Begin);
 				Read (oRecord, 0, oRecord.Length);
 				ret = true;
@@ -389,7 +389,7 @@ namespace TorleVio.Dev.Common {
 		/// iRecord is written from the flag bytes onward. A length over one record spills into the
 		/// next code.
 		/// </summary>
-		public bool SetRecode(char iUnicode, ref byte[] iRecord) {
+		public bool SetRecord(char iUnicode, ref byte[] iRecord) {
 			if (!m_beSet || (m_bitmapSize == 0)) {
 				return false;
 			}
@@ -401,7 +401,7 @@ namespace TorleVio.Dev.Common {
 			bool ret = false;
 			try {
 				int isize = m_bitmapSize * m_bitmapSize / 8;
-				int seek = cons_head.Length + (iUnicode - 0xE000) * (isize + 2) + 2;
+				int seek = cons_head.Length + (iUnicode - Def.GAIJI_START_ADDR) * (isize + 2) + 2;
 				Seek (seek, System.IO.SeekOrigin.Begin);
 				Write (iRecord, 0, iRecord.Length);
 				ret = true;

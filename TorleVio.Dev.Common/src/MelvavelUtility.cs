@@ -34,16 +34,16 @@ namespace TorleVio.Dev.Common
             return stFontFolder.ToString();
         }
 
-        public static string GetNowEudcFile( ref int oSubKesCount )
+        public static string GetNowEudcFile( ref int oValueCount )
         {
             Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey( @"EUDC\932" );
             // 外字のリンクが一度も無いユーザーにはキー自体が無い
             if( key == null )
             {
-                oSubKesCount = 0;
+                oValueCount = 0;
                 return null;
             }
-            oSubKesCount = key.ValueCount;
+            oValueCount = key.ValueCount;
             string stEudcFile = ( string )key.GetValue( "SystemDefaultEUDCFont" );
             key.Close();
 
@@ -52,8 +52,8 @@ namespace TorleVio.Dev.Common
 
         public static string GetNowEudcFile()
         {
-            int iSubKeys = 0;
-            return GetNowEudcFile( ref iSubKeys );
+            int iValueCount = 0;
+            return GetNowEudcFile( ref iValueCount );
         }
         #endregion
 
@@ -240,7 +240,7 @@ namespace TorleVio.Dev.Common
             return num;
         }
 
-        protected void setMaxGlypfSize()
+        protected void setMaxGlyphSize()
         {
             byte[] tmp;
             int len;
@@ -291,7 +291,7 @@ namespace TorleVio.Dev.Common
             }
         }
 
-        public abstract bool getGlypfData( ref GLYPH_DATA ioData );
+        public abstract bool getGlyphData( ref GLYPH_DATA ioData );
 
         public static string makeGlyphAllHead( ref TTFStream ist )
         {

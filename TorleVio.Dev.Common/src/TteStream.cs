@@ -133,7 +133,7 @@ namespace TorleVio.Dev.Common
 			this.Read( bWork, 0, 2 ); m_StartAddr = (char)Byte2Int( bWork, 2 );
 			// The mapped range must begin at 0xE000, the first private-use code point, and must
 			// not end before it starts.
-			if( (int)m_StartAddr != 0xE000	|| (int)m_StartAddr > (int)m_EndAddr )
+			if( m_StartAddr != Def.GAIJI_START_ADDR	|| m_StartAddr > m_EndAddr )
 			{
 				m_ErrMessage = "cmapで管理している外字コードが異常です。";
 				return;
@@ -148,18 +148,18 @@ namespace TorleVio.Dev.Common
 			//---> 管理対象外字Loca情報を取得する
 			this.Seek( headOfs + 50, SeekOrigin.Begin );
 			this.Read( bWork, 0, 2 );
-			int forleave = (ushort)Byte2Int( bWork, 2 );
-			int unitbyte = 2 * ( forleave + 1 );
-			int locaSizeMangaed = locaSize / unitbyte;
-			if( MapSize > locaSizeMangaed )
+			int indexToLocFormat = (ushort)Byte2Int( bWork, 2 );
+			int unitbyte = 2 * ( indexToLocFormat + 1 );
+			int locaSizeManaged = locaSize / unitbyte;
+			if( MapSize > locaSizeManaged )
 			{
-				m_ErrMessage = "locaで管理している外字件数がcmapより少ないです。\ncmap=" + MapSize.ToString() + "件  loca=" + locaSizeMangaed.ToString() + "件";
+				m_ErrMessage = "locaで管理している外字件数がcmapより少ないです。\ncmap=" + MapSize.ToString() + "件  loca=" + locaSizeManaged.ToString() + "件";
 				return;
 			}
 			m_GlyfTbl = new Int64[MapSize];
 			// Starts at the second-to-last loca entry, so the last managed character is taken to
 			// sit at the end of loca, just before the final end marker.
-			Int64	lLocaOfs = locaOfs + ( locaSizeMangaed - 2 ) * unitbyte;
+			Int64	lLocaOfs = locaOfs + ( locaSizeManaged - 2 ) * unitbyte;
 			// An entry equal to the next higher entry (or, for the last one, to the glyf size)
 			// means a zero-length glyph, recorded as 0 for no glyph.
 			Int64	lGlyfBase = glyfSize;
@@ -169,7 +169,7 @@ namespace TorleVio.Dev.Common
 				this.Read( bWork, 0, unitbyte );
 				m_GlyfTbl[i] = Byte2Int( bWork, unitbyte );
 				// 2-byte loca entries hold the offset divided by 2
-				if( forleave == 0 ) m_GlyfTbl[i] *= 2;
+				if( indexToLocFormat == 0 ) m_GlyfTbl[i] *= 2;
 				if( lGlyfBase == m_GlyfTbl[i] )
 				{
 					m_GlyfTbl[i] = 0;
@@ -360,8 +360,8 @@ namespace TorleVio.Dev.Common
 			// never ends.
 			for( char i = m_StartAddr ; i <= m_EndAddr ; i++ )
 			{
-				Int64	oitotePos = m_GlyfTbl[i - m_StartAddr];
-				if( oitotePos != 0 )
+				Int64	glyfPos = m_GlyfTbl[i - m_StartAddr];
+				if( glyfPos != 0 )
 				{
 					// Keeps overwriting, so firstCode ends as the last code with a glyph, or
 					// m_StartAddr if there are none.
